@@ -5,6 +5,8 @@ using BoxedAppSDK;
 
 namespace RalleNix.PortablePS
 {
+    public delegate void WriteLineDelegate(string message, params object[] arg);
+
     class PortPSProgram
     {
         public enum initsteps { Started, ConfigLoaded, virtinited, allchangedvirtualON, GotInstalledVersion };
