@@ -38,12 +38,12 @@ namespace RalleNix.PortablePS
             NativeMethods.BoxedAppSDK_SetContext("YOUR-BOXEDAPP-CONTEXT-KEY");
             NativeMethods.BoxedAppSDK_Init();
             step = initsteps.virtinited;
-            NativeMethods.BoxedAppSDK_EnableOption(1, true);
+            NativeMethods.BoxedAppSDK_EnableOption(NativeMethods.DEF_BOXEDAPPSDK_OPTION__ALL_CHANGES_ARE_VIRTUAL, true);
             step = initsteps.allchangedvirtualON;
             InstalledPowerShellVersion InstalledPS = PSHelper.GetInstalledVersion();
             step = initsteps.GotInstalledVersion;
             PortPS.setupRegistry(appdir, PP_Settings.PowerShellVersion);
-            NativeMethods.BoxedAppSDK_EnableOption(1, false);
+            NativeMethods.BoxedAppSDK_EnableOption(NativeMethods.DEF_BOXEDAPPSDK_OPTION__ALL_CHANGES_ARE_VIRTUAL, false);
             if (true) { if (PP_Settings.PowerShellVersion == PreparedPowerShellVersion.Native2) { Environment.SetEnvironmentVariable("PSmodulepath", appdir + "\\modules\\;", EnvironmentVariableTarget.Process); } }
             Assembly PPS_engine = Assembly.LoadFrom(appdir + "\\psengine.dll");
             if (debugmode) { foreach (Assembly X in AppDomain.CurrentDomain.GetAssemblies()) { WriteLine(ConsoleColor.Green, X.CodeBase); } }
