@@ -44,7 +44,7 @@ namespace RalleNix.PortablePS
             step = initsteps.GotInstalledVersion;
             PortPS.setupRegistry(appdir, PP_Settings.PowerShellVersion);
             NativeMethods.BoxedAppSDK_EnableOption(NativeMethods.DEF_BOXEDAPPSDK_OPTION__ALL_CHANGES_ARE_VIRTUAL, false);
-            if (true) { if (PP_Settings.PowerShellVersion == PreparedPowerShellVersion.Native2) { Environment.SetEnvironmentVariable("PSmodulepath", appdir + "\\modules\\;", EnvironmentVariableTarget.Process); } }
+            if (PP_Settings.PowerShellVersion == PreparedPowerShellVersion.Native2) { Environment.SetEnvironmentVariable("PSmodulepath", appdir + "\\modules\\;", EnvironmentVariableTarget.Process); }
             Assembly PPS_engine = Assembly.LoadFrom(appdir + "\\psengine.dll");
             if (debugmode) { foreach (Assembly X in AppDomain.CurrentDomain.GetAssemblies()) { WriteLine(ConsoleColor.Green, X.CodeBase); } }
             if (debugmode) { foreach (Assembly X in AppDomain.CurrentDomain.GetAssemblies()) { WriteLine(ConsoleColor.Green, X.CodeBase); } }
