@@ -36,7 +36,6 @@ namespace RalleNix.PortablePS
             RegistryKey ShellIds = Registry.LocalMachine.CreateSubKey("Software\\Microsoft\\PowerShell\\1\\ShellIds");
             using (RegistryKey ShellIds_MicrosoftPowerShell = Registry.LocalMachine.CreateSubKey("Software\\Microsoft\\PowerShell\\1\\ShellIds\\Microsoft.PowerShell"))
             {
-                string procname = System.Diagnostics.Process.GetCurrentProcess().ProcessName;
                 ShellIds_MicrosoftPowerShell.SetValue("ExecutionPolicy", "Unrestricted", RegistryValueKind.String);
                 ShellIds_MicrosoftPowerShell.SetValue("Path", appdir + "\\" + System.Diagnostics.Process.GetCurrentProcess().ProcessName + ".exe", RegistryValueKind.String);
 
