@@ -47,7 +47,6 @@ namespace RalleNix.PortablePS
             if (PP_Settings.PowerShellVersion == PreparedPowerShellVersion.Native2) { Environment.SetEnvironmentVariable("PSmodulepath", appdir + "\\modules\\;", EnvironmentVariableTarget.Process); }
             Assembly PPS_engine = Assembly.LoadFrom(appdir + "\\psengine.dll");
             if (debugmode) { foreach (Assembly X in AppDomain.CurrentDomain.GetAssemblies()) { WriteLine(ConsoleColor.Green, X.CodeBase); } }
-            if (debugmode) { foreach (Assembly X in AppDomain.CurrentDomain.GetAssemblies()) { WriteLine(ConsoleColor.Green, X.CodeBase); } }
             object instancePS = PPS_engine.CreateInstance("RalleNix.PortablePS.psengine");
             instancePS.GetType().GetMethod("startup").Invoke(instancePS, new object[] { args, writelineDel });
             WriteLine("About to Close Portable PowerShell");
