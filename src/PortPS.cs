@@ -11,9 +11,9 @@ namespace RalleNix.PortablePS
         {
             RegistryKey PowerShellRoot = Registry.LocalMachine.CreateSubKey("Software\\Microsoft\\PowerShell");
             RegistryKey PowerShellOne = Registry.LocalMachine.CreateSubKey("Software\\Microsoft\\PowerShell\\1");
-            using (RegistryKey NEWpowershell = Registry.LocalMachine.CreateSubKey("Software\\Microsoft\\PowerShell\\1\\1033"))
+            using (RegistryKey PowerShellOne_1033 = Registry.LocalMachine.CreateSubKey("Software\\Microsoft\\PowerShell\\1\\1033"))
             {
-                NEWpowershell.SetValue(@"Install", 1, RegistryValueKind.DWord);
+                PowerShellOne_1033.SetValue(@"Install", 1, RegistryValueKind.DWord);
             }
             using (RegistryKey PowerShellEngine = Registry.LocalMachine.CreateSubKey("Software\\Microsoft\\PowerShell\\1\\PowerShellEngine"))
             {
